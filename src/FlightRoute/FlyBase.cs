@@ -16,12 +16,14 @@ namespace FlightRoute
         /// </summary>
         private static String[] readFile(String path)
         {
-            StreamReader sr = new StreamReader(path, Encoding.Default);
             String line;
             ArrayList al = new ArrayList();
-            while ((line = sr.ReadLine()) != null)
+            using (StreamReader sr = new StreamReader(path, Encoding.Default))
             {
-                al.Add(line);
+                while ((line = sr.ReadLine()) != null)
+                {
+                    al.Add(line);
+                }
             }
             if (al.Count == 1)
             {
