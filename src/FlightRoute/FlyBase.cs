@@ -794,11 +794,11 @@ namespace FlightRoute
                                 continue;//如果碰撞，终点外移，重新检测
                             }
                             s = ABypassB(middlePos, bMiddlePos, endPos, needCheck, b, 45, 90);//局部绕行
-                            if (onlyImitation(i, startPos, s))//检测从起点到中点是否会碰撞
+                            if (onlyImitation(i, middlePos, s))//检测从中点到后中转点是否会碰撞
                             {
                                 continue;//如果碰撞，终点外移，重新检测
                             }
-                            if (onlyImitation(i, fMiddlePos, middlePos))//检测从中点到终点是否会碰撞
+                            if (onlyImitation(i, s, endPos))//检测从后中转点到终点是否会碰撞
                             {
                                 continue;//如果碰撞，终点外移，重新检测
                             }
