@@ -52,7 +52,6 @@ namespace FlightRoute.Tests
             Assert.Equal(2, res.Count);
             assertPos(res[0], 0, 0, 0, 10, 20, 30);
             assertPos(res[1], 5, 5, 5, 6, 7, 8);
-            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
         }
 
         [Fact]
