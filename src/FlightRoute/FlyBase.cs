@@ -292,7 +292,7 @@ namespace FlightRoute
         /// Clamped closest distance between segments a1→a2 and b1→b2. Fractions s/rightD and
         /// t/bottomD are kept in the range 0 to 1.
         /// </summary>
-        static double[] recentlyOfLine(Vector3 a1, Vector3 a2, Vector3 b1, Vector3 b2) //两条任意直线的最近距离
+        static double[] closestOfLine(Vector3 a1, Vector3 a2, Vector3 b1, Vector3 b2) //两条任意直线的最近距离
         {
             // 计算两条线段最近距离
 
@@ -461,7 +461,7 @@ namespace FlightRoute
                 speed[i] = speedd;
             }
             List<int[]> twoPlaneList = new List<int[]>();//可能相撞的飞机的编号
-            List<double> recentlyList = new List<double>();//可能相撞的飞机在运动中的最近距离
+            List<double> closestList = new List<double>();//可能相撞的飞机在运动中的最近距离
             for (int i = 0; i < planeNum; i++)
             {
                 for (int j = 0; j < planeNum; j++)
@@ -471,12 +471,12 @@ namespace FlightRoute
                         // Element [2] is the closest distance between the two start-to-end
                         // segments. Elements [0] and [1] are the segment fractions where that
                         // distance occurs.
-                        double recently = recentlyOfLine(startPos[i], endPos[i], startPos[i + 1 + j], endPos[i + 1 + j])[2];//求两直线的最近距离
-                        if (recently < lineDistance)
+                        double closest = closestOfLine(startPos[i], endPos[i], startPos[i + 1 + j], endPos[i + 1 + j])[2];//求两直线的最近距离
+                        if (closest < lineDistance)
                         {
                             int[] planeId = { i, i + 1 + j };
                             twoPlaneList.Add(planeId);
-                            recentlyList.Add(recently);
+                            closestList.Add(closest);
                         }
 
                     }
@@ -524,9 +524,9 @@ namespace FlightRoute
                         endPos[b] = bb;
                     else
                         endPos[b].setFormerly(startPos[b]);
-                    // The allowed gap grows with how close the two paths come. With recently 90,
+                    // The allowed gap grows with how close the two paths come. With closest 90,
                     // lineDistance 180 and spaceBetween 900, the limit is 900 + 300 * 0.5 = 1050.
-                    if (gageLength(endPos[a], endPos[b]) < spaceBetween + 300 * (recentlyList[q] / lineDistance))//检测在运动中的最近距离，是否小于设置的安全距离
+                    if (gageLength(endPos[a], endPos[b]) < spaceBetween + 300 * (closestList[q] / lineDistance))//检测在运动中的最近距离，是否小于设置的安全距离
                     {
                         endPos[a] = aa;
                         endPos[b] = bb;
@@ -560,8 +560,8 @@ namespace FlightRoute
                 }
                 Vector3 aa = startPos[i];
                 Vector3 bb = endPos[i];
-                double recently = recentlyOfLine(aaa, bbb, aa, bb)[2];
-                if (recently >= lineDistance)
+                double closest = closestOfLine(aaa, bbb, aa, bb)[2];
+                if (closest >= lineDistance)
                 {
                     continue;
                 }
@@ -595,7 +595,7 @@ namespace FlightRoute
                     else
                         bbbb.setFormerly(aa);
                     double twoPlaneGageLength = gageLength(aaaa, bbbb);
-                    if (twoPlaneGageLength < spaceBetween + 300 * (recently / lineDistance))
+                    if (twoPlaneGageLength < spaceBetween + 300 * (closest / lineDistance))
                     {
                         return true;
                     }
