@@ -549,52 +549,52 @@ namespace FlightRoute
         public static Boolean onlyImitation(int onlyPlaneId, Vector3[] startPos, Vector3[] endPos,
         double lineDistance = 180, double spaceBetween = 1200, int checkFps = 10)
         {
-            Vector3 aaa = startPos[onlyPlaneId];//给定飞机id，求其与其他飞机是否可能碰撞
-            Vector3 bbb = endPos[onlyPlaneId];
-            double lableOne = gageLength(aaa, bbb) / 300;
+            Vector3 planeStart = startPos[onlyPlaneId];//给定飞机id，求其与其他飞机是否可能碰撞
+            Vector3 planeEnd = endPos[onlyPlaneId];
+            double planeSeconds = gageLength(planeStart, planeEnd) / 300;
             for(int i = 0; i < startPos.Length; i++)
             {
                 if (onlyPlaneId == i)
                 {
                     continue;
                 }
-                Vector3 aa = startPos[i];
-                Vector3 bb = endPos[i];
-                double closest = closestOfLine(aaa, bbb, aa, bb)[2];
+                Vector3 otherStart = startPos[i];
+                Vector3 otherEnd = endPos[i];
+                double closest = closestOfLine(planeStart, planeEnd, otherStart, otherEnd)[2];
                 if (closest >= lineDistance)
                 {
                     continue;
                 }
-                double lableTwo = gageLength(bb, aa) / 300;
-                int loopp;
-                if (lableOne >= lableTwo)
+                double otherSeconds = gageLength(otherEnd, otherStart) / 300;
+                int seconds;
+                if (planeSeconds >= otherSeconds)
                 {
                     // Truncating and adding 1 covers the last partial second. A 1000-unit move
                     // gives 3.33, which becomes 4 seconds, or 40 steps at checkFps 10.
-                    loopp = (int)lableOne + 1;
+                    seconds = (int)planeSeconds + 1;
                 }
                 else
                 {
-                    loopp = (int)lableTwo + 1;
+                    seconds = (int)otherSeconds + 1;
                 }
-                for (int j = 0; j < loopp*checkFps; j++)
+                for (int j = 0; j < seconds*checkFps; j++)
                 {
-                    Vector3 aaaa = bbb.setZeroEd(aaa);
-                    aaaa.normalize(300 / checkFps * j);//假定时间单位1秒，走完300个单位距离
+                    Vector3 planeNow = planeEnd.setZeroEd(planeStart);
+                    planeNow.normalize(300 / checkFps * j);//假定时间单位1秒，走完300个单位距离
                     // Once the step distance passes the segment length, the aircraft holds at its
                     // end point instead of overshooting.
-                    if (aaaa.getMag() >= gageLength(bbb, aaa))
-                        aaaa = bbb;
+                    if (planeNow.getMag() >= gageLength(planeEnd, planeStart))
+                        planeNow = planeEnd;
                     else
-                        aaaa.setFormerly(aaa);
+                        planeNow.setFormerly(planeStart);
 
-                    Vector3 bbbb = bb.setZeroEd(aa);
-                    bbbb.normalize(300 / checkFps * j);
-                    if (bbbb.getMag() >= gageLength(bb, aa))
-                        bbbb = bb;
+                    Vector3 otherNow = otherEnd.setZeroEd(otherStart);
+                    otherNow.normalize(300 / checkFps * j);
+                    if (otherNow.getMag() >= gageLength(otherEnd, otherStart))
+                        otherNow = otherEnd;
                     else
-                        bbbb.setFormerly(aa);
-                    double twoPlaneGageLength = gageLength(aaaa, bbbb);
+                        otherNow.setFormerly(otherStart);
+                    double twoPlaneGageLength = gageLength(planeNow, otherNow);
                     if (twoPlaneGageLength < spaceBetween + 300 * (closest / lineDistance))
                     {
                         return true;
