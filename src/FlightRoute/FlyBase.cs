@@ -449,16 +449,14 @@ namespace FlightRoute
             double lineDistance = 180, double spaceBetween = 900, int checkFps = 10)
         {
             int planeNum = startPos.Length;
-            double[] lable = new double[planeNum];
-            double[] speed = new double[planeNum];
+            double[] length = new double[planeNum];
+            double[] seconds = new double[planeNum];
             for (int i = 0; i < planeNum; i++)
             {
-                double lables = gageLength(startPos[i], endPos[i]);//每个飞机的标量距离
-                lable[i] = lables;
-                // Speed here is distance / 300, which is the number of seconds the move takes at
-                // 300 units per second. A 1500-unit move takes 5 seconds.
-                double speedd = lables / 300;//飞机的速度
-                speed[i] = speedd;
+                length[i] = gageLength(startPos[i], endPos[i]);//每个飞机的标量距离
+                // The move takes distance / 300 seconds at 300 units per second. A 1500-unit move
+                // takes 5 seconds.
+                seconds[i] = length[i] / 300;//飞机的飞行时间
             }
             List<int[]> twoPlaneList = new List<int[]>();//可能相撞的飞机的编号
             List<double> closestList = new List<double>();//可能相撞的飞机在运动中的最近距离
@@ -488,17 +486,17 @@ namespace FlightRoute
             {
                 int a = twoPlaneList[q][0];
                 int b = twoPlaneList[q][1];
-                Vector3 aa = endPos[a];
-                Vector3 bb = endPos[b];
+                Vector3 endA = endPos[a];
+                Vector3 endB = endPos[b];
 
                 double loop;
-                if (speed[a] >= speed[b])
+                if (seconds[a] >= seconds[b])
                 {
-                    loop = speed[a] + 1;
+                    loop = seconds[a] + 1;
                 }
                 else
                 {
-                    loop = speed[b] + 1;
+                    loop = seconds[b] + 1;
                 }
                 // Simulation runs until the slower aircraft arrives. The loop bound below uses the
                 // unrounded loop value.
@@ -509,33 +507,33 @@ namespace FlightRoute
                 for (int i = 0; i < loop*checkFps; i++)
                 {
                     // endPos[a] and endPos[b] serve as scratch positions inside this loop. They
-                    // must be put back from aa and bb on every exit path, or the caller's end
+                    // must be put back from endA and endB on every exit path, or the caller's end
                     // formation is corrupted.
                     endPos[a].setZero(startPos[a]);
                     endPos[a].normalize(300/checkFps * i);//假定时间单位1秒，走完300个单位距离
-                    if (endPos[a].getMag() >= lable[a])
-                        endPos[a] = aa;
+                    if (endPos[a].getMag() >= length[a])
+                        endPos[a] = endA;
                     else
                         endPos[a].setFormerly(startPos[a]);
 
                     endPos[b].setZero(startPos[b]);
                     endPos[b].normalize(300/checkFps * i);
-                    if (endPos[b].getMag() >= lable[b])
-                        endPos[b] = bb;
+                    if (endPos[b].getMag() >= length[b])
+                        endPos[b] = endB;
                     else
                         endPos[b].setFormerly(startPos[b]);
                     // The allowed gap grows with how close the two paths come. With closest 90,
                     // lineDistance 180 and spaceBetween 900, the limit is 900 + 300 * 0.5 = 1050.
                     if (gageLength(endPos[a], endPos[b]) < spaceBetween + 300 * (closestList[q] / lineDistance))//检测在运动中的最近距离，是否小于设置的安全距离
                     {
-                        endPos[a] = aa;
-                        endPos[b] = bb;
+                        endPos[a] = endA;
+                        endPos[b] = endB;
                         int[] setRisk = { a, b };
                         res.Add(setRisk);
                         break;
                     }
-                    endPos[a] = aa;
-                    endPos[b] = bb;
+                    endPos[a] = endA;
+                    endPos[b] = endB;
                 }
             }
             return res;

@@ -3,7 +3,7 @@ using System;
 namespace FlightRoute
 {
     /// <summary>
-    /// A point or move in space. It is a value type, so a copy such as aa = endPos[a] keeps its
+    /// A point or move in space. It is a value type, so a copy such as endA = endPos[a] keeps its
     /// own values while endPos[a] is changed.
     /// </summary>
     public struct Vector3
