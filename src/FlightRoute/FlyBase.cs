@@ -618,15 +618,15 @@ namespace FlightRoute
             }
             // Every layer is measured from the first aircraft's start height, so that aircraft's y
             // acts as the base plane.
-            double lable = startPos[0].y;
-            int needk = 0;
+            double baseHeight = startPos[0].y;
+            int rank = 0;
             foreach (int need in needSetPlane)//使需要修改的飞机抬高
             {
                 // Before searching, all flagged aircraft are first lifted far out of the way, 9400
                 // plus 300 per rank. This stops them from blocking one another while each one in
                 // turn looks for a free layer.
-                startPos[need].y += 9400 + needk * 300;
-                needk += 1;
+                startPos[need].y += 9400 + rank * 300;
+                rank += 1;
             }
             foreach (int need in needSetPlane)//找到原本平面内的空白区域
             {
@@ -638,13 +638,13 @@ namespace FlightRoute
                     // clear.
                     if (k % 2 == 1)
                     {
-                        startPos[need].y = lable + (k + 1) / 2 * 350;
-                        endPos[need].y = lable + (k + 1) / 2 * 350;
+                        startPos[need].y = baseHeight + (k + 1) / 2 * 350;
+                        endPos[need].y = baseHeight + (k + 1) / 2 * 350;
                     }
                     else
                     {
-                        startPos[need].y = lable + (k / 2) * (-350);
-                        endPos[need].y = lable + (k / 2) * (-350);
+                        startPos[need].y = baseHeight + (k / 2) * (-350);
+                        endPos[need].y = baseHeight + (k / 2) * (-350);
                     }
                     if (!onlyImitation(need, startPos, endPos))
                     {
