@@ -162,21 +162,21 @@ namespace FlightRoute
             String start_1 = "#\\s+(?<mark>\\d*)\\s+vertices";
             String start_2 = "v\\s+(?<markX>\\-{0,1}\\d*\\.{0,1}\\d*)\\s+(?<markY>\\-{0,1}\\d*\\.{0,1}\\d*)\\s+(?<markZ>\\-{0,1}\\d*\\.{0,1}\\d*)";
             int line_index = 0;
-            String indent;
+            String vertexLine;
             ArrayList lis = new ArrayList();
             foreach (String str in line)
             {
                 Regex rex = new Regex(start_1);
-                String vertices_index = rex.Match(str).Groups["mark"].ToString();
-                if (vertices_index != "")
+                String vertexCount = rex.Match(str).Groups["mark"].ToString();
+                if (vertexCount != "")
                 {
-                    for (int i = Convert.ToInt32(vertices_index); i > 0; i--)
+                    for (int i = Convert.ToInt32(vertexCount); i > 0; i--)
                     {
-                        indent = line[line_index - i];
+                        vertexLine = line[line_index - i];
                         rex = new Regex(start_2);
-                        String x = rex.Match(indent).Groups["markX"].ToString();
-                        String y = rex.Match(indent).Groups["markY"].ToString();
-                        String z = rex.Match(indent).Groups["markZ"].ToString();
+                        String x = rex.Match(vertexLine).Groups["markX"].ToString();
+                        String y = rex.Match(vertexLine).Groups["markY"].ToString();
+                        String z = rex.Match(vertexLine).Groups["markZ"].ToString();
                         lis.Add(new Vector3(Convert.ToDouble(x), Convert.ToDouble(y), Convert.ToDouble(z)));
                     }
                 }
